@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Resources;
+using System.Runtime.CompilerServices;
+using Ula.Features;
+using Ula.OP;
+using Ula.Utils;
+using Ula.Parsing;
+
+using System.IO.Compression;
+namespace Ula.OP
+{
+    public class ListAllocator : IAllocator
+    {
+        public static readonly ListAllocator instance = new ListAllocator();
+        private ListAllocator() { }
+        /// <summary>
+        /// Each call passes the callback a new empty point list; the shared instance holds no
+        /// state.
+        /// </summary>
+        public void Alloc(NewAlloc eh)
+        {
+            eh(new List<OxyPlot.DataPoint>());
+        }
+    }
+}

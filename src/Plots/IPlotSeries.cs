@@ -1,0 +1,23 @@
+using OxyPlot;
+
+namespace Ula.Plots
+{
+   public interface IPlotSeries
+   {
+      void AddTo(PlotModel model);
+      void Clear();
+   }
+
+   public interface IPlotValueSeries : IPlotSeries
+   {
+      void Add(int idx, double value);
+   }
+
+   public interface IPlotIPSampleSeries : IPlotSeries
+   {
+      /// <summary>
+      /// Adds a network sample at index idx.
+      /// </summary>
+      void Add(int idx, Unity.IPSample sample);
+   }
+}
