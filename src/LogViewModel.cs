@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Windows.Controls;
 using System.ComponentModel;
 using Ula.Features;
 using Ula.Utils;

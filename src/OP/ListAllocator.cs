@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using Ula.Features;
 using Ula.OP;
 using Ula.Utils;
-using Ula.Parsing;
 
 using System.IO.Compression;
 namespace Ula.OP

@@ -4,6 +4,10 @@ namespace Ula.Plots
 {
    public interface IPlotSeries
    {
+      /// <summary>
+      /// Series of one key are drawn on one plot.
+      /// </summary>
+      string Key { get; }
       void AddTo(PlotModel model);
       void Clear();
    }

@@ -51,7 +51,7 @@ namespace Ula.Utils
             // item pushed an old one out and indexes shifted, so listeners get Reset and re-read
             // everything.
             if( ring.Count < ring.Capacity )
-                OnCollectionChanged( NotifyCollectionChangedAction.Add, item, ring.Count );
+                OnCollectionChanged( NotifyCollectionChangedAction.Add, item, ring.Count - 1 );
             else
                 OnCollectionChanged( NotifyCollectionChangedAction.Reset, null );
         }
