@@ -1,11 +1,5 @@
 using System.Collections.Generic;
-using System.Resources;
-using System.Runtime.CompilerServices;
-using Ula.Features;
-using Ula.OP;
-using Ula.Utils;
 
-using System.IO.Compression;
 namespace Ula.OP
 {
     public class ListAllocator : IAllocator

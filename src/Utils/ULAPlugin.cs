@@ -1,4 +1,3 @@
-using Meta.Numerics.Statistics;
 namespace Ula.Utils {
     using System.ComponentModel;
     public class NotifyPropertyChanged : INotifyPropertyChanged{
@@ -89,7 +88,6 @@ namespace Ula.Features.LogPlots {
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
-    using System.Linq;
     using Meta.Numerics.Statistics;
     using Ula.Unity;
     using Ula.Utils;

@@ -1,4 +1,3 @@
-using Ula.Plots;
 namespace Ula.Features.LogPlots
 {
    /// <summary>
