@@ -61,7 +61,7 @@ namespace Ula.Adb
          // The check string must appear right after the mark position, from offset 21; otherwise a
          // record with null content is returned.
          if (record.Length < start || string.Compare(record, MarkPos()+1, checkStr, 0, checkStr.Length) != 0)
-            return new LogRecord((string)null);
+            return new LogRecord(null);
          DateTime dt = new DateTime();
          // A failed parse leaves dt at DateTime.MinValue, and the payload is still returned.
          DateTime.TryParseExact(record.Substring(0, 18), dtFormat, ci, DateTimeStyles.None, out dt);

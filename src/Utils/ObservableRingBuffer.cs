@@ -104,7 +104,7 @@ namespace Ula.Utils
 
         public bool IsReadOnly
         {
-            get { return ((ICollection<T>)ring).IsReadOnly; }
+            get { return ring.IsReadOnly; }
         }
 
         public bool Remove( T item )

@@ -30,7 +30,7 @@ namespace Ula.Utils
         private static Functor Pass( T baton, Party p )
         {
             var ret = p( baton );
-            if( null == (object)ret )
+            if( null == ret )
                 return ( p1 ) => Skip( p1 );
             return ( p1 ) => Pass( ret, p1 );
         }
