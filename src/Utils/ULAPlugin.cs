@@ -294,10 +294,10 @@ namespace Ula.Features.LogPlots {
 
         /// <summary>
         /// Maps a window index to the zero-based index of its last source sample: window 0 ends at
-        /// sample 59, window 3 at 59 + 3 * 10 = 89. The 59 is windowW - 1 and must change with it.
+        /// sample 59, window 3 at 59 + 3 * 10 = 89.
         /// </summary>
         public int SrcIdx(int sidx) {
-            return 59 + sidx * windowS;
+            return windowW - 1 + sidx * windowS;
         }
 
         ObservableCollection<Tuple<string, double>> FPSStats(Sample sample) {
