@@ -20,7 +20,7 @@ namespace Ula.Plots
    public interface IPlotIPSampleSeries : IPlotSeries
    {
       /// <summary>
-      /// Adds a network sample at index idx.
+      /// Adds a profiler sample at index idx.
       /// </summary>
       void Add(int idx, Unity.IPSample sample);
    }

@@ -7,7 +7,7 @@ using System.ComponentModel;
 namespace Ula.Utils
 {
     /// <summary>
-    /// Simpified observable collection from Microsoft .NET
+    /// Simplified observable collection from Microsoft .NET
     /// </summary>
     public class ObservableRingBuffer<T> : IObservableCollection<T>
     {

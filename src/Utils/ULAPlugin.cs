@@ -319,26 +319,26 @@ namespace Ula.Features.LogPlots {
         }
 
         public ObservableCollection<Tuple<string, double>> GCStats() {
-            var fpsStats = new ObservableCollection<Tuple<string, double>>();
+            var gcStats = new ObservableCollection<Tuple<string, double>>();
             // The count, time and heap rows come first so they are still shown if a correlation
             // test throws on too few pairs.
             try {
-                fpsStats.Add(new Tuple<string, double>("Garbage collections #", gcCount));
-                fpsStats.Add(new Tuple<string, double>("GC total time, sec", gcTime / 1000.0));
-                fpsStats.Add(new Tuple<string, double>("Max allocated heap", maxMem));
+                gcStats.Add(new Tuple<string, double>("Garbage collections #", gcCount));
+                gcStats.Add(new Tuple<string, double>("GC total time, sec", gcTime / 1000.0));
+                gcStats.Add(new Tuple<string, double>("Max allocated heap", maxMem));
                 var correlationTest = frameTgcSample.PearsonRTest();
-                fpsStats.Add(new Tuple<string, double>("Frametime&GC Pearson correlation", correlationTest.Statistic));
+                gcStats.Add(new Tuple<string, double>("Frametime&GC Pearson correlation", correlationTest.Statistic));
                 var rhoTest = frameTgcSample.SpearmanRhoTest();
-                fpsStats.Add(new Tuple<string, double>("Frametime&GC Spearman correlation", rhoTest.Statistic));
+                gcStats.Add(new Tuple<string, double>("Frametime&GC Spearman correlation", rhoTest.Statistic));
 
                 var correlationTest2 = frameTgcOnlySample.PearsonRTest();
-                fpsStats.Add(new Tuple<string, double>("Frametime@GC Pearson correlation", correlationTest2.Statistic));
+                gcStats.Add(new Tuple<string, double>("Frametime@GC Pearson correlation", correlationTest2.Statistic));
                 var rhoTest2 = frameTgcOnlySample.SpearmanRhoTest();
-                fpsStats.Add(new Tuple<string, double>("Frametime@GC Spearman correlation", rhoTest2.Statistic));
+                gcStats.Add(new Tuple<string, double>("Frametime@GC Spearman correlation", rhoTest2.Statistic));
 
 
             } catch { }
-            return fpsStats;
+            return gcStats;
         }
 
         public int WindowW {
